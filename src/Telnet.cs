@@ -1,0 +1,196 @@
+using System;
+using System.Text;
+using System.Net.Sockets;
+
+using System.Threading;
+
+namespace memcached_ctrler
+{
+    /// <summary>
+    /// Invoked on the background receive thread, not the UI thread, so a form handler must marshal
+    /// before touching controls.
+    /// </summary>
+    public delegate void OnReceiveDataDelegate(string content);
+    class Telnet
+    {
+        public OnReceiveDataDelegate OnReceiveData;
+        
+        /// <summary>
+        /// Declare Private members
+        /// </summary>
+        private TcpClient _telnet_tcp_client;
+        /// <summary>
+        /// Telnet option codes as sent on the wire; IAC (255) starts every command sequence.
+        /// </summary>
+        private enum Verbs
+        {
+            WILL = 251, WONT = 252, DO = 253, DONT = 254, IAC = 255
+        }
+        private string _host;
+        private int _port;
+        private Thread _t;
+        
+        public Telnet(string host,int port)
+        {
+            _host = host;
+            _port = port;
+        }
+        
+        public void Connect()
+        {            
+            // Connects synchronously and throws if the host cannot be reached, so the receive
+            // thread is started only after a live socket exists.
+            _telnet_tcp_client = new TcpClient(_host, _port);
+            _t = new Thread(new ThreadStart(LoopReceiveData));
+            _t.Start();
+                        
+        }
+
+        public void ExecCommand(string strcmd)
+        {            
+            if (_telnet_tcp_client.Connected)
+            {
+                /* connected */
+                SendData(strcmd + "\n");
+            }
+        }
+
+        public void SendData(string strcmd)
+        {
+           
+            byte[] buf = System.Text.Encoding.UTF8.GetBytes(strcmd.Replace("\0xFF", "\0xFF\0xFF"));
+            _telnet_tcp_client.GetStream().Write(buf, 0, buf.Length);
+            _telnet_tcp_client.GetStream().Flush();
+            
+        }
+
+
+        /// <summary>
+        /// Runs on its own thread until the socket reports disconnected. Any read or write error
+        /// ends the loop, and its message goes only to the console.
+        /// </summary>
+        private void LoopReceiveData()
+        {
+            try
+            {
+                while (this._telnet_tcp_client.Connected)
+                {
+                    string strRecvContent = this.ReceiveData();
+                    if (null != this.OnReceiveData)
+                    {
+                        this.OnReceiveData(strRecvContent);
+                    }
+                }
+                
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+        /// <summary>
+        /// Returns one batch of text: it keeps reading while bytes are already buffered, so a reply
+        /// split across packets is usually delivered as one string. Returns null if the socket is
+        /// not connected.
+        /// </summary>
+        private string ReceiveData()
+        {
+            int Verb;
+            StringBuilder sb = new StringBuilder();
+            
+            if (!_telnet_tcp_client.Connected)
+                return null;
+            do
+            {
+                Verb = _telnet_tcp_client.GetStream().ReadByte();
+
+                // -1 means the remote side closed the stream; whatever was gathered so far is
+                // still returned.
+                if (Verb == -1) break;
+                if (Verb == (int)Verbs.IAC)
+                {                   
+                    int Verb2 = _telnet_tcp_client.GetStream().ReadByte();
+                    if (Verb2 == -1) break;
+
+                    switch (Verb2)
+                    {
+                        // A doubled IAC is an escaped literal 255 data byte.
+                        case (int)Verbs.IAC:
+                            sb.Append((char)Verb2);
+                            break;
+                        case (int)Verbs.DO:
+                        case (int)Verbs.DONT:
+                        case (int)Verbs.WILL:
+                        case (int)Verbs.WONT:
+                            // Every option request is refused: DO gets WONT, while WILL, WONT and
+                            // DONT all get DONT, so no option is ever enabled.
+                            int Verb3 = _telnet_tcp_client.GetStream().ReadByte();
+                            if (Verb3 == -1) break;
+                            _telnet_tcp_client.GetStream().WriteByte(0xFF);
+                            _telnet_tcp_client.GetStream().WriteByte(Verb2 == (int)Verbs.DO ? (Byte)Verbs.WONT : (Byte)Verbs.DONT);
+                            _telnet_tcp_client.GetStream().WriteByte((Byte)Verb3);
+                            break;
+                        default: //ignore other command
+                            break;
+                    }
+
+                }
+                else // Data received
+                {
+                    // The byte already read is kept, then up to 8192 more are read in one call,
+                    // e.g. a 20-byte reply yields this byte plus 19 from the buffer.
+                    sb.Append( (char)Verb);
+                   
+                    Byte[] buffer = new Byte[8192];
+                    StringBuilder temp = new StringBuilder();
+                    int nCurrReadCount = 0;
+
+                    {
+                        NetworkStream networkStream = _telnet_tcp_client.GetStream();                         
+
+                        if (networkStream.CanRead)
+                        {                            
+                            nCurrReadCount = networkStream.Read(buffer, 0, buffer.Length);
+
+                            sb.AppendFormat("{0}", System.Text.Encoding.ASCII.GetString(buffer, 0, nCurrReadCount));
+                        }
+                                    
+                    }
+                    
+                    
+                }
+            }
+            while (_telnet_tcp_client.Available > 0);
+            return sb.ToString();
+        }
+
+        public bool IsConnected()
+        {
+            // Safe to call before Connect, when no client exists yet.
+            return _telnet_tcp_client!=null&&_telnet_tcp_client.Connected;
+        }
+
+        public void Close()
+        {
+            try
+            {
+                // The thread is stopped before the socket is closed, so the loop does not go on
+                // reading from a disposed client. Each step has its own try so a failure in one
+                // does not skip the other.
+                _t.Abort();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+            try
+            {
+                _telnet_tcp_client.Close();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+    }
+}

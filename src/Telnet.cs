@@ -51,7 +51,7 @@ namespace memcached_ctrler
             if (_telnet_tcp_client.Connected)
             {
                 /* connected */
-                SendData(strcmd + "\n");
+                SendData(strcmd + "\r\n");
             }
         }
 
@@ -66,8 +66,9 @@ namespace memcached_ctrler
 
 
         /// <summary>
-        /// Runs on its own thread until the socket reports disconnected. Any read or write error
-        /// ends the loop, and its message goes only to the console.
+        /// Runs on its own thread until the socket reports disconnected, as it does once the server
+        /// has closed; empty texts are not handed on. Any read or write error ends the loop, and
+        /// its message goes only to the console.
         /// </summary>
         private void LoopReceiveData()
         {
@@ -76,7 +77,7 @@ namespace memcached_ctrler
                 while (this._telnet_tcp_client.Connected)
                 {
                     string strRecvContent = this.ReceiveData();
-                    if (null != this.OnReceiveData)
+                    if (null != this.OnReceiveData && !string.IsNullOrEmpty(strRecvContent))
                     {
                         this.OnReceiveData(strRecvContent);
                     }
@@ -104,9 +105,9 @@ namespace memcached_ctrler
             {
                 Verb = _telnet_tcp_client.GetStream().ReadByte();
 
-                // -1 means the remote side closed the stream; whatever was gathered so far is
-                // still returned.
-                if (Verb == -1) break;
+                // -1 means the remote side closed the stream: the client is closed, so the loop
+                // ends, and whatever was gathered so far is still returned.
+                if (Verb == -1) { _telnet_tcp_client.Close(); break; }
                 if (Verb == (int)Verbs.IAC)
                 {                   
                     int Verb2 = _telnet_tcp_client.GetStream().ReadByte();

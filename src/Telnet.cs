@@ -138,8 +138,8 @@ namespace memcached_ctrler
                 }
                 else // Data received
                 {
-                    // The byte already read is kept, then up to 8192 more are read in one call,
-                    // e.g. a 20-byte reply yields this byte plus 19 from the buffer.
+                    // The byte already read is kept, then up to 8192 more that are already buffered
+                    // are read in one call, e.g. a 20-byte reply yields this byte plus 19 from the buffer.
                     sb.Append( (char)Verb);
                    
                     Byte[] buffer = new Byte[8192];
@@ -149,7 +149,7 @@ namespace memcached_ctrler
                     {
                         NetworkStream networkStream = _telnet_tcp_client.GetStream();                         
 
-                        if (networkStream.CanRead)
+                        if (networkStream.CanRead && _telnet_tcp_client.Available > 0)
                         {                            
                             nCurrReadCount = networkStream.Read(buffer, 0, buffer.Length);
 

@@ -127,7 +127,7 @@ namespace memcached_ctrler
                             // DONT all get DONT, so no option is ever enabled.
                             int Verb3 = _telnet_tcp_client.GetStream().ReadByte();
                             if (Verb3 == -1) break;
-                            _telnet_tcp_client.GetStream().WriteByte(0xFF);
+                            _telnet_tcp_client.GetStream().WriteByte((Byte)Verbs.IAC);
                             _telnet_tcp_client.GetStream().WriteByte(Verb2 == (int)Verbs.DO ? (Byte)Verbs.WONT : (Byte)Verbs.DONT);
                             _telnet_tcp_client.GetStream().WriteByte((Byte)Verb3);
                             break;
@@ -143,7 +143,6 @@ namespace memcached_ctrler
                     sb.Append( (char)Verb);
                    
                     Byte[] buffer = new Byte[8192];
-                    StringBuilder temp = new StringBuilder();
                     int nCurrReadCount = 0;
 
                     {
@@ -153,7 +152,7 @@ namespace memcached_ctrler
                         {                            
                             nCurrReadCount = networkStream.Read(buffer, 0, buffer.Length);
 
-                            sb.AppendFormat("{0}", System.Text.Encoding.ASCII.GetString(buffer, 0, nCurrReadCount));
+                            sb.Append(System.Text.Encoding.ASCII.GetString(buffer, 0, nCurrReadCount));
                         }
                                     
                     }

@@ -96,28 +96,28 @@ namespace memcached_ctrler
         /// </summary>
         private string ReceiveData()
         {
-            int Verb;
+            int input;
             StringBuilder sb = new StringBuilder();
             
             if (!_telnet_tcp_client.Connected)
                 return null;
             do
             {
-                Verb = _telnet_tcp_client.GetStream().ReadByte();
+                input = _telnet_tcp_client.GetStream().ReadByte();
 
                 // -1 means the remote side closed the stream: the client is closed, so the loop
                 // ends, and whatever was gathered so far is still returned.
-                if (Verb == -1) { _telnet_tcp_client.Close(); break; }
-                if (Verb == (int)Verbs.IAC)
+                if (input == -1) { _telnet_tcp_client.Close(); break; }
+                if (input == (int)Verbs.IAC)
                 {                   
-                    int Verb2 = _telnet_tcp_client.GetStream().ReadByte();
-                    if (Verb2 == -1) break;
+                    int verb = _telnet_tcp_client.GetStream().ReadByte();
+                    if (verb == -1) break;
 
-                    switch (Verb2)
+                    switch (verb)
                     {
                         // A doubled IAC is an escaped literal 255 data byte.
                         case (int)Verbs.IAC:
-                            sb.Append((char)Verb2);
+                            sb.Append((char)verb);
                             break;
                         case (int)Verbs.DO:
                         case (int)Verbs.DONT:
@@ -125,11 +125,11 @@ namespace memcached_ctrler
                         case (int)Verbs.WONT:
                             // Every option request is refused: DO gets WONT, while WILL, WONT and
                             // DONT all get DONT, so no option is ever enabled.
-                            int Verb3 = _telnet_tcp_client.GetStream().ReadByte();
-                            if (Verb3 == -1) break;
+                            int option = _telnet_tcp_client.GetStream().ReadByte();
+                            if (option == -1) break;
                             _telnet_tcp_client.GetStream().WriteByte((Byte)Verbs.IAC);
-                            _telnet_tcp_client.GetStream().WriteByte(Verb2 == (int)Verbs.DO ? (Byte)Verbs.WONT : (Byte)Verbs.DONT);
-                            _telnet_tcp_client.GetStream().WriteByte((Byte)Verb3);
+                            _telnet_tcp_client.GetStream().WriteByte(verb == (int)Verbs.DO ? (Byte)Verbs.WONT : (Byte)Verbs.DONT);
+                            _telnet_tcp_client.GetStream().WriteByte((Byte)option);
                             break;
                         default: //ignore other command
                             break;
@@ -140,7 +140,7 @@ namespace memcached_ctrler
                 {
                     // The byte already read is kept, then up to 8192 more that are already buffered
                     // are read in one call, e.g. a 20-byte reply yields this byte plus 19 from the buffer.
-                    sb.Append( (char)Verb);
+                    sb.Append( (char)input);
                    
                     Byte[] buffer = new Byte[8192];
                     int nCurrReadCount = 0;

@@ -17,9 +17,9 @@ namespace memcached_ctrler
         private Access access;
         public Config()
         {
-            String appFile = Application.StartupPath;
-            Console.WriteLine(appFile);
-            this.access=   new Access(appFile + "\\config.mdb");  
+            String appPath = Application.StartupPath;
+            Console.WriteLine(appPath);
+            this.access=   new Access(appPath + "\\config.mdb");  
             
             System.Data.DataSet ds = this.access.select("select * from config");
 
@@ -56,7 +56,7 @@ namespace memcached_ctrler
             { 
                 OleDbParameter[] paramss = new OleDbParameter[]{
                 new OleDbParameter("@content",this.values[key]),
-                new OleDbParameter("@content",key)
+                new OleDbParameter("@name",key)
                     
                 };
                 // This is an UPDATE only, so a key that has no row in the table is not stored.
